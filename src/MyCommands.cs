@@ -1,10 +1,8 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
-using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using System;
-using Autodesk.AutoCAD.Colors;
 using System.Diagnostics;
 using System.Windows.Forms;
 using Application = System.Windows.Forms.Application;
