@@ -1,7 +1,6 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.EditorInput;
 using System;
 using System.Diagnostics;
 using System.Windows.Forms;
@@ -31,7 +30,6 @@ namespace ACAD_Test
                 sw.Start();
 
                 Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-                Editor en = doc.Editor;
 
                 // 입력 인수를 배열로 변환합니다.
                 TypedValue[] values = resbuf.AsArray();

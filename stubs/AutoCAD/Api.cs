@@ -1,7 +1,6 @@
 // Stand-in for AutoCAD's .NET API: only the members that the plug-in and the stand-in host call.
 using System;
 using System.Collections.Generic;
-using Autodesk.AutoCAD.EditorInput;
 
 namespace Autodesk.AutoCAD.Runtime
 {
@@ -47,20 +46,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
     }
 }
 
-namespace Autodesk.AutoCAD.EditorInput
-{
-    public class Editor
-    {
-    }
-}
-
 namespace Autodesk.AutoCAD.ApplicationServices
 {
     public class Document
     {
         // Lisp symbols are case-insensitive.
         private readonly Dictionary<string, object> symbols = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-        public Editor Editor { get; } = new Editor();
         public void SetLispSymbol(string name, object value)
         {
             symbols[name] = value;
